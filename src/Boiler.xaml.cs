@@ -3,7 +3,6 @@ using System;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
-using Dorsaria.Services;
 using Acr.UserDialogs;
 
 namespace Dorsaria

@@ -4,6 +4,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using Microsoft.AspNetCore.SignalR.Client;
 using Microsoft.AspNetCore.Http.Connections.Client;
+using Microsoft.Extensions.DependencyInjection;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Xamarin.Forms;
@@ -32,14 +33,14 @@ namespace Dorsaria.Droid
         {
             try
             {
-                string signalRServerUrl = $"https://hub.example/hubs/sensorhub";
+                string signalRServerUrl = $"{AppSettings.Tokens_Uri}/hubs/sensorhub";
                 hubConnection = new HubConnectionBuilder().WithUrl(signalRServerUrl, (options) =>
                 {
                     options.AccessTokenProvider = () =>
                     {
                         return Task.FromResult(Token.GenerateToken(UserInfo.Username));
                     };
-                }).Build();
+                }).AddNewtonsoftJsonProtocol().Build();
 
                 hubConnection.Closed += async (error) =>
                 {

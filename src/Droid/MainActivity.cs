@@ -2,12 +2,8 @@ using System.IO;
 using Android.App;
 using Android.Content.PM;
 using Android.OS;
-using Android.Support.V4.Content;
-using Android.Support.V7.App;
-using Android.Widget;
 using Acr.UserDialogs;
 using AndroidApp = Android.App.Application;
-using AndroidHUD;
 using Plugin.Toasts;
 
 using Microsoft.AppCenter;

@@ -1,0 +1,67 @@
+using System.Collections.Generic;
+using System.Linq;
+using Xamarin.Forms;
+using Dorsaria.Droid;
+
+namespace Dorsaria
+{
+    /// <summary>
+    /// The app's tabs: one per stored device kind once a sync has run, and Settings.
+    /// </summary>
+    public class MainPageCS : TabbedPage
+    {
+        static readonly Dictionary<int, string> TabByDeviceType = new Dictionary<int, string>
+        {
+            { 60, "AirCondition" },
+            { 67, "GarageDoor" },
+            { 59, "Blind" },
+            { 71, "GarageThreeButtons" },
+        };
+
+        public MainPageCS(bool Connection)
+        {
+            if (Connection && AppSettings.Init_FirstInit == "1")
+            {
+                List<Device_Info> listDevice_Info = SHPersistentStorage.GetDevices();
+                DorsariaHubClient.hubclient = new DorsariaHubClient(listDevice_Info);
+                DorsariaHubClient.hubclient.Init();
+
+                foreach (var item in listDevice_Info)
+                {
+                    if (TabByDeviceType.TryGetValue(item.Type, out string name))
+                        AddChildrenToTab(name);
+                }
+            }
+            AddChildrenToTab("SettingsPage");
+        }
+
+        public void RemoveAllChildrenTabs()
+        {
+            Children.Clear();
+        }
+
+        /// <summary>
+        /// Adds the page of that name unless its tab is there; a name with no page adds nothing.
+        /// </summary>
+        public void AddChildrenToTab(string name)
+        {
+            if (Children.Any(page => page.GetType().Name == name))
+                return;
+            switch (name)
+            {
+                case "AirCondition":
+                    Children.Add(new AirCondition());
+                    break;
+                case "Blind":
+                    Children.Add(new Droid.Blind());
+                    break;
+                case "GarageThreeButtons":
+                    Children.Add(new GarageThreeButtons());
+                    break;
+                case "SettingsPage":
+                    Children.Add(new SettingsPage());
+                    break;
+            }
+        }
+    }
+}
