@@ -79,12 +79,12 @@ namespace Xamarin.Forms.Platform.Android
 
         public void BeginInvokeOnMainThread(Action action) => MainLooper.BeginInvoke(action);
         public Assembly[] GetAssemblies() => AppDomain.CurrentDomain.GetAssemblies();
-        public double GetNamedSize(NamedSize size, Type targetElementType, bool useOldSizes) => 14;
-        public Color GetNamedColor(string name) => Color.Default;
-        public SizeRequest GetNativeSize(VisualElement view, double widthConstraint, double heightConstraint) => new SizeRequest(new Size(widthConstraint, heightConstraint));
-        public void StartTimer(TimeSpan interval, Func<bool> callback) => Task.Run(async () => { do await Task.Delay(interval); while (callback()); });
-        public void QuitApplication() => Environment.Exit(0);
 
+        public double GetNamedSize(NamedSize size, Type targetElementType, bool useOldSizes) => 14;
+        public Color GetNamedColor(string name) => throw new NotSupportedException();
+        public SizeRequest GetNativeSize(VisualElement view, double widthConstraint, double heightConstraint) => throw new NotSupportedException();
+        public void StartTimer(TimeSpan interval, Func<bool> callback) => throw new NotSupportedException();
+        public void QuitApplication() => throw new NotSupportedException();
         public Ticker CreateTicker() => throw new NotSupportedException();
         public string GetHash(string input) => throw new NotSupportedException();
         public string GetMD5Hash(string input) => throw new NotSupportedException();
