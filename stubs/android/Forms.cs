@@ -178,10 +178,11 @@ namespace Xamarin.Forms.Platform.Android
         {
             var words = line.Split(' ', 3, StringSplitOptions.RemoveEmptyEntries);
             string command = words.FirstOrDefault(), argument = words.Length > 1 ? line.Substring(line.IndexOf(' ') + 1) : "";
-            var view = words.Length > 1 ? Find(command == "tap" ? argument : words[1]) : null;
+            string target = command == "tap" ? argument : words.ElementAtOrDefault(1);
+            var view = target == null ? null : Find(target);
             if (view != null && !view.IsEnabled)
             {
-                Console.WriteLine($"{argument} is disabled");
+                Console.WriteLine($"{target} is disabled");
                 return;
             }
             switch (command)
