@@ -53,7 +53,7 @@ namespace Dorsaria.Tests
         public static void Touch(string line) => Screen.Touch(line);
 
         public static void WaitForAlert(string message) =>
-            Assert.True(SpinWait.SpinUntil(() => { lock (alerts) return alerts.Contains(message); }, Wait), message);
+            WaitUntil(() => { lock (alerts) return alerts.Contains(message); }, message);
 
         /// <summary>A new phone on which the user logs in; the sync leaves the first appliance's tabs.</summary>
         public static MainPageCS LogIn()
