@@ -75,7 +75,9 @@ namespace Dorsaria.Tests
             return page;
         }
 
-        public static void WaitUntil(Func<bool> condition, string what) => Assert.True(SpinWait.SpinUntil(condition, Wait), what);
+        /// <summary>Checks on the main thread, as the screen shows it between two of its updates.</summary>
+        public static void WaitUntil(Func<bool> condition, string what) =>
+            Assert.True(SpinWait.SpinUntil(() => { var met = false; MainLooper.Run(() => met = condition()); return met; }, Wait), what);
 
         /// <summary>Another client in the appliance's hub group, collecting the device's reports.</summary>
         public static HubConnection Listen(string applianceID, string device, List<JObject> reports)
