@@ -10,14 +10,6 @@ namespace Dorsaria
     /// </summary>
     public class MainPageCS : TabbedPage
     {
-        static readonly Dictionary<int, string> TabByDeviceType = new Dictionary<int, string>
-        {
-            { 60, "AirCondition" },
-            { 67, "GarageDoor" },
-            { 59, "Blind" },
-            { 71, "GarageThreeButtons" },
-        };
-
         public MainPageCS(bool Connection)
         {
             if (Connection && AppSettings.Init_FirstInit == "1")
@@ -26,13 +18,34 @@ namespace Dorsaria
                 DorsariaHubClient.hubclient = new DorsariaHubClient(listDevice_Info);
                 DorsariaHubClient.hubclient.Init();
 
-                foreach (var item in listDevice_Info)
-                {
-                    if (TabByDeviceType.TryGetValue(item.Type, out string name))
-                        AddChildrenToTab(name);
-                }
+                AddDeviceTabs(listDevice_Info);
             }
             AddChildrenToTab("SettingsPage");
+        }
+
+        /// <summary>
+        /// Adds a tab for each kind of the devices, in their order.
+        /// </summary>
+        public void AddDeviceTabs(List<Device_Info> listDevice_Info)
+        {
+            foreach (var item in listDevice_Info)
+            {
+                switch (item.Type)
+                {
+                    case 60://AirCondition
+                        AddChildrenToTab("AirCondition");
+                        break;
+                    case 67://GarageDoor:
+                        AddChildrenToTab("GarageDoor");
+                        break;
+                    case 59:
+                        AddChildrenToTab("Blind");
+                        break;
+                    case 71:
+                        AddChildrenToTab("GarageThreeButtons");
+                        break;
+                }
+            }
         }
 
         public void RemoveAllChildrenTabs()

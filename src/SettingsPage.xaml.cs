@@ -144,24 +144,7 @@ namespace Dorsaria
 
                     MainPageCS mainPageCS = this.Parent as MainPageCS;
                     mainPageCS.RemoveAllChildrenTabs();
-                    foreach (var item in listDevice_Info)
-                    {
-                        switch (item.Type)
-                        {
-                            case 60://AirCondition
-                                mainPageCS.AddChildrenToTab("AirCondition");
-                                break;
-                            case 67://GarageDoor:
-                                mainPageCS.AddChildrenToTab("GarageDoor");
-                                break;
-                            case 59:
-                                mainPageCS.AddChildrenToTab("Blind");
-                                break;
-                            case 71:
-                                mainPageCS.AddChildrenToTab("GarageThreeButtons");
-                                break;
-                        }
-                    }
+                    mainPageCS.AddDeviceTabs(listDevice_Info);
                     mainPageCS.AddChildrenToTab("SettingsPage");
 
 
