@@ -14,10 +14,8 @@ namespace Dorsaria.Tests
         {
             var reports = new List<JObject>();
             await using var hub = Phone.Listen(Phone.FirstAppliance, "ac_living_room", reports);
-            Phone.LogIn();
-            var page = Phone.Tab<AirCondition>(Phone.Start());
+            var page = Phone.OpenAfterAReport<AirCondition>("btnSendCommand");
             var power = page.FindByName<Button>("btnChangeStatus");
-            Phone.WaitUntil(() => page.FindByName<Button>("btnSendCommand").IsEnabled, "a report");
             Assert.Equal("cool", ((NameValueObject)page.FindByName<Picker>("pickerMode").SelectedItem).value);
             Assert.Equal("auto", ((NameValueObject)page.FindByName<Picker>("pickerFan").SelectedItem).value);
             Assert.Equal("24", ((NameValueObject)page.FindByName<Picker>("pickerTemperature").SelectedItem).value);
@@ -38,9 +36,7 @@ namespace Dorsaria.Tests
         {
             var reports = new List<JObject>();
             await using var hub = Phone.Listen(Phone.FirstAppliance, "garage_main", reports);
-            Phone.LogIn();
-            var page = Phone.Tab<GarageThreeButtons>(Phone.Start());
-            Phone.WaitUntil(() => page.FindByName<Button>("btnStop").IsEnabled, "a report");
+            Phone.OpenAfterAReport<GarageThreeButtons>("btnStop");
 
             foreach (var (button, power1, power2) in new[] { ("btnOpen", "ON", "OFF"), ("btnClose", "OFF", "ON"), ("btnStop", "OFF", "OFF") })
                 Phone.TapAndWaitForReport(button, reports, r => (string)r["power1"] == power1 && (string)r["power2"] == power2);
@@ -51,9 +47,7 @@ namespace Dorsaria.Tests
         {
             var reports = new List<JObject>();
             await using var hub = Phone.Listen(Phone.FirstAppliance, "blind_bedroom", reports);
-            Phone.LogIn();
-            var page = Phone.Tab<Blind>(Phone.Start());
-            Phone.WaitUntil(() => page.FindByName<Picker>("pickerPercent").IsEnabled, "a report");
+            var page = Phone.OpenAfterAReport<Blind>("pickerPercent");
 
             foreach (var (button, percent) in new[] { ("btnOpen", "100"), ("btnClose", "0"), ("btnStop", "") })
                 Phone.TapAndWaitForReport(button, reports, r => (string)r["percent"] == percent);

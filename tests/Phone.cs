@@ -79,6 +79,15 @@ namespace Dorsaria.Tests
         public static void WaitUntil(Func<bool> condition, string what) =>
             Assert.True(SpinWait.SpinUntil(() => { var met = false; MainLooper.Run(() => met = condition()); return met; }, Wait), what);
 
+        /// <summary>Logs in, starts again, opens the device's tab and waits until a report enables the control.</summary>
+        public static T OpenAfterAReport<T>(string control) where T : Page
+        {
+            LogIn();
+            var page = Tab<T>(Start());
+            WaitUntil(() => page.FindByName<View>(control).IsEnabled, "a report");
+            return page;
+        }
+
         /// <summary>Another client in the appliance's hub group, collecting the device's reports.</summary>
         public static HubConnection Listen(string applianceID, string device, List<JObject> reports)
         {
