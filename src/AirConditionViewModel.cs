@@ -27,7 +27,7 @@ namespace Dorsaria
 
                 // Keeps only devices stored with the AirCondition1 type; an empty list leaves the
                 // device picker with nothing to choose.
-                var temp = SHPersistentStorage.GetDevices().Where(x => x.Type == (int)DeviceType.AirCondition1).ToList();
+                var temp = (SHPersistentStorage.GetDevices() ?? new List<Device_Info>()).Where(x => x.Type == (int)DeviceType.AirCondition1).ToList();
 
                 foreach (var t in temp)
                     result.Add(t);

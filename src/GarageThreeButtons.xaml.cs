@@ -110,7 +110,7 @@ namespace Dorsaria
                 var result = new List<Device_Info>();
 
                 // Restricted to devices stored with the GarageThreeButtons type.
-                var temp = SHPersistentStorage.GetDevices().Where(x => x.Type == (int)DeviceType.GarageThreeButtons).ToList();
+                var temp = (SHPersistentStorage.GetDevices() ?? new List<Device_Info>()).Where(x => x.Type == (int)DeviceType.GarageThreeButtons).ToList();
 
                 foreach (var t in temp)
                     result.Add(t);

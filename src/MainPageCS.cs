@@ -28,7 +28,7 @@ namespace Dorsaria
         /// </summary>
         public void AddDeviceTabs(List<Device_Info> listDevice_Info)
         {
-            foreach (var item in listDevice_Info)
+            foreach (var item in listDevice_Info ?? new List<Device_Info>())
             {
                 switch (item.Type)
                 {

@@ -218,7 +218,7 @@ namespace Dorsaria
             try
             {
                 
-                string path = Path.Combine(ExternalStorageDirectory, DBName);
+                string path = Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.MyDocuments), DBName);
 
                 SQLiteConnection userInCon = new SQLiteConnection(path, true);
 
@@ -237,7 +237,7 @@ namespace Dorsaria
         public static void SaveRemoteUserInfo(string Username, string Password)
         {
 
-            string path = Path.Combine(ExternalStorageDirectory, DBName);
+            string path = Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.MyDocuments), DBName);
 
             SQLiteConnection userInCon = new SQLiteConnection(path, true);
             userInCon.CreateTable<UserInfo>();

@@ -48,8 +48,8 @@ namespace Dorsaria
 
 
                 pickerAppliance.SelectedIndex = pickerIndex;
-                labelAppliance_ID.Text = _SettingsViewModel.ApplianceList.FirstOrDefault(x => x.Selected).ApplianceID;
-                labelAppliance_Name.Text = _SettingsViewModel.ApplianceList.FirstOrDefault(x => x.Selected).ApplianceName;
+                labelAppliance_ID.Text = _SettingsViewModel.ApplianceList.FirstOrDefault(x => x.Selected)?.ApplianceID;
+                labelAppliance_Name.Text = _SettingsViewModel.ApplianceList.FirstOrDefault(x => x.Selected)?.ApplianceName;
             }
 
             if (_SystemSettings!=null)
@@ -115,7 +115,7 @@ namespace Dorsaria
                     }
                 }
 
-                this.GetJsonDBByAppliance(username, password, JsonDB);
+                await this.GetJsonDBByAppliance(username, password, JsonDB);
             }
             catch (Exception ex)
             {
@@ -123,7 +123,7 @@ namespace Dorsaria
             }
         }
 
-        async void GetJsonDBByAppliance(string username, string password, String JsonDB)
+        async Task GetJsonDBByAppliance(string username, string password, String JsonDB)
         {
             if (JsonDB != null)
             {
@@ -158,6 +158,8 @@ namespace Dorsaria
                     return;
                 }
             }
+            else
+                await DisplayAlert("Статус", "Неуспешна синхронизация.", "OK");
         }
 
         async void OnReloadDBClicked(object sender, EventArgs e)
@@ -182,9 +184,10 @@ namespace Dorsaria
                     var password = entryInput_Password.Text;
                     String JsonDB = await DorsariaRemoteUserInfo.GetRemoteJsonDB(selectedAppliace.ApplianceID, username);
 
-                    SHPersistentStorage.UpdateAppliance(selectedAppliace);
+                    if (JsonDB != null)
+                        SHPersistentStorage.UpdateAppliance(selectedAppliace);
 
-                    GetJsonDBByAppliance(username, password, JsonDB);
+                    await GetJsonDBByAppliance(username, password, JsonDB);
                 }
             }
             catch (Exception ex)

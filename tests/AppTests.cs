@@ -39,6 +39,7 @@ namespace Dorsaria.Tests
             var main = Phone.LogIn();
             Assert.Equal("AirCondition GarageThreeButtons Blind SettingsPage", Phone.Tabs(main));
             Assert.Equal(Phone.FirstAppliance, SHPersistentStorage.GetAppliance().Single(a => a.Selected).ApplianceID);
+            Assert.DoesNotContain(Phone.Password, File.ReadAllText(Path.Combine(SHPersistentStorage.ExternalStorageDirectory, SHPersistentStorage.DBName)));
 
             var settings = Phone.Tab<SettingsPage>(main);
             Assert.Equal(Phone.User, settings.FindByName<Entry>("entryInput_UserName").Text);

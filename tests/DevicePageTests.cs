@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Threading;
 using System.Threading.Tasks;
 using Dorsaria.Droid;
 using Newtonsoft.Json.Linq;
@@ -54,6 +55,25 @@ namespace Dorsaria.Tests
             Phone.Touch("pick pickerPercent 3");
             Phone.WaitUntil(() => page.FindByName<Button>("btnSave").IsEnabled, "the save button");
             Phone.TapAndWaitForReport("btnSave", reports, r => (string)r["percent"] == "30");
+        }
+
+        [Fact]
+        public void Reports_ArriveOnceTheCloudIsBack_AtStartAndAfterADrop()
+        {
+            Phone.LogIn();
+            Phone.StopCloud();
+            Phone.Start();
+            var reports = 0;
+            DorsariaHubClient.hubclient.OnAirConditionReceivedMessage += (sender, args) => Interlocked.Increment(ref reports);
+            foreach (var after in new[] { "the start", "a drop" })
+            {
+                Thread.Sleep(6000);
+                Interlocked.Exchange(ref reports, 0);
+                Phone.StartCloud();
+                Phone.WaitUntil(() => reports > 0, $"a report after {after}");
+                if (after == "the start")
+                    Phone.StopCloud();
+            }
         }
     }
 }

@@ -27,6 +27,7 @@ namespace Dorsaria.Tests
         public static readonly TimeSpan Wait = TimeSpan.FromSeconds(30);
         public static readonly string Folder = Path.Combine(Path.GetTempPath(), $"dorsaria-tests-{Environment.ProcessId}");
         static readonly List<string> alerts = new List<string>();
+        static Microsoft.AspNetCore.Builder.WebApplication cloud;
 
         [ModuleInitializer]
         internal static void Prepare()
@@ -35,14 +36,22 @@ namespace Dorsaria.Tests
             Environment.SetEnvironmentVariable("HOME", Folder);
             Directory.CreateDirectory(Path.Combine(Folder, "Documents"));
             MessagingCenter.Subscribe<Page, AlertArguments>(alerts, Page.AlertSignalName, (page, alert) => { lock (alerts) alerts.Add(alert.Message); });
-            Cloud.Server.Build(new string[0]).StartAsync().Wait();
+            StartCloud();
         }
 
-        /// <summary>Starts the app; fresh empties the phone's storage first, as on a new phone.</summary>
+        public static void StartCloud()
+        {
+            cloud = Cloud.Server.Build(new string[0]);
+            cloud.StartAsync().Wait();
+        }
+
+        public static void StopCloud() => cloud.StopAsync().Wait();
+
+        /// <summary>Starts the app; fresh empties the phone's storage and the app's own folder first, as on a new phone.</summary>
         public static MainPageCS Start(bool fresh = false)
         {
             if (fresh)
-                foreach (var file in Directory.GetFiles(SHPersistentStorage.ExternalStorageDirectory))
+                foreach (var file in Directory.GetFiles(SHPersistentStorage.ExternalStorageDirectory).Concat(Directory.GetFiles(Path.Combine(Folder, "Documents"))))
                     File.Delete(file);
             lock (alerts)
                 alerts.Clear();

@@ -22,7 +22,8 @@ namespace Dorsaria.Droid
             DorsariaHubClient.hubclient.OnBlindReceivedMessage += (sender, args) =>
             {
                 string name = (string)args.Message.SelectToken("name");
-                if (name == ((Device_Info)pickerDevice.SelectedItem).SystemDeviceName)
+                var selectedDevice = (Device_Info)pickerDevice.SelectedItem;
+                if (selectedDevice != null && name == selectedDevice.SystemDeviceName)
                 {
                     CloudDevice = new device_Blind();
                     CloudDevice.Name = name;

@@ -44,10 +44,8 @@ namespace Dorsaria.Droid
 
                 hubConnection.Closed += async (error) =>
                 {
-                    await Task.Delay(new Random().Next(0, 5) * 1000);
-                    await ConnectToHub();
+                    await ReconnectToHub();
                 };
-                await ConnectToHub();
                 if (DeviceList != null)
                 {
                     foreach (var item in DeviceList)
@@ -75,9 +73,11 @@ namespace Dorsaria.Droid
                         });
                     }
                 }
+                await ConnectToHub();
             }
             catch (Exception)
             {
+                await ReconnectToHub();
             }
         }
 
@@ -86,6 +86,27 @@ namespace Dorsaria.Droid
             await hubConnection.StartAsync();
             await hubConnection.InvokeAsync(
             "SubscribeAfterMobileLogin", SystemAppliance.ApplianceID);
+        }
+
+        /// <summary>
+        /// Tries to connect every few seconds while the connection is down, until a newer client takes over.
+        /// </summary>
+        async Task ReconnectToHub()
+        {
+            do
+            {
+                await Task.Delay(new Random().Next(0, 5) * 1000);
+                if (hubclient != this)
+                    return;
+                try
+                {
+                    await ConnectToHub();
+                }
+                catch (Exception)
+                {
+                }
+            }
+            while (hubConnection.State == HubConnectionState.Disconnected);
         }
 
         public async Task SendToSensorHub(SendDataObject sendDataObject)
@@ -101,7 +122,7 @@ namespace Dorsaria.Droid
                 {
                     if (hubConnection.State == HubConnectionState.Disconnected)
                     {
-                        await hubConnection.StartAsync();
+                        await ConnectToHub();
                         if (hubConnection.State == HubConnectionState.Connected)
                             await hubConnection.InvokeAsync(
                             "GetDataFromDevice", sendDataObject);
