@@ -141,7 +141,7 @@ namespace Dorsaria
                     {
                         JsonData = JsonConvert.SerializeObject(this.CloudDevice),
                         SystemDeviceName = CloudDevice.Name,
-                        Type = 60
+                        Type = (int)DeviceType.AirCondition1
                     };
                     await DorsariaHubClient.hubclient.SendToSensorHub(dataObject);
                 }
@@ -168,7 +168,7 @@ namespace Dorsaria
                     {
                         JsonData = JsonConvert.SerializeObject(this.CloudDevice),
                         SystemDeviceName = CloudDevice.Name,
-                        Type = 60
+                        Type = (int)DeviceType.AirCondition1
                     };
                     await DorsariaHubClient.hubclient.SendToSensorHub(dataObject);
                 }

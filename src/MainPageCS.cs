@@ -32,16 +32,16 @@ namespace Dorsaria
             {
                 switch (item.Type)
                 {
-                    case 60://AirCondition
+                    case (int)DeviceType.AirCondition1:
                         AddChildrenToTab("AirCondition");
                         break;
-                    case 67://GarageDoor:
+                    case (int)SensorAndDevicesTypeInfo.GarageDoor:
                         AddChildrenToTab("GarageDoor");
                         break;
-                    case 59:
+                    case (int)SensorAndDevicesTypeInfo.Blind:
                         AddChildrenToTab("Blind");
                         break;
-                    case 71:
+                    case (int)DeviceType.GarageThreeButtons:
                         AddChildrenToTab("GarageThreeButtons");
                         break;
                 }

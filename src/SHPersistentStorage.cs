@@ -285,7 +285,7 @@ namespace Dorsaria
 
                 SQLiteConnection nextDevicesCon = new SQLiteConnection(path, true);
                 List<Sensor_Types> sensorTypes = nextDevicesCon.Table<Sensor_Types>().
-                                                                Where(x => x.DeviceTypeID == 60).
+                                                                Where(x => x.DeviceTypeID == (int)Droid.SensorAndDevicesTypeInfo.AirconditionRemote).
                                                                 Where(x => x.RuleType.ToLower() == Name.ToLower()).
                                                                 ToList();
                 nextDevicesCon.Close();

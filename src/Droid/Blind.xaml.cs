@@ -84,7 +84,7 @@ namespace Dorsaria.Droid
             SendDataObject mysensorHubCloudMessage = new SendDataObject();
             mysensorHubCloudMessage.JsonData = JsonConvert.SerializeObject(cloudDevice);
             mysensorHubCloudMessage.SystemDeviceName = cloudDevice.Name;
-            mysensorHubCloudMessage.Type = 59;
+            mysensorHubCloudMessage.Type = (int)SensorAndDevicesTypeInfo.Blind;
             await DorsariaHubClient.hubclient.SendToSensorHub(mysensorHubCloudMessage);
         }
     }

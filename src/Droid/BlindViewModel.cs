@@ -12,7 +12,7 @@ namespace Dorsaria.Droid
         {
             get
             {
-                var item1 = (SHPersistentStorage.GetDevices() ?? new List<Device_Info>()).Where(x => x.Type == 59).ToList();
+                var item1 = (SHPersistentStorage.GetDevices() ?? new List<Device_Info>()).Where(x => x.Type == (int)SensorAndDevicesTypeInfo.Blind).ToList();
                 var items = new List<Device_Info>();
                 foreach (var item in item1)
                 {
