@@ -8,9 +8,9 @@ namespace Dorsaria
 		{
 			// Settings are read once at start-up, so the main page is built from what storage
 			// holds at that moment.
-			var Connection = SHPersistentStorage.GetAppSettings();
+			var settingsLoaded = SHPersistentStorage.GetAppSettings();
 
-			MainPage = new MainPageCS(Connection);
+			MainPage = new MainPageCS(settingsLoaded);
 		}
 
 		protected override void OnStart () {

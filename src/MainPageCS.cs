@@ -10,9 +10,9 @@ namespace Dorsaria
     /// </summary>
     public class MainPageCS : TabbedPage
     {
-        public MainPageCS(bool Connection)
+        public MainPageCS(bool settingsLoaded)
         {
-            if (Connection && AppSettings.Init_FirstInit == "1")
+            if (settingsLoaded && AppSettings.Init_FirstInit == "1")
             {
                 List<Device_Info> listDevice_Info = SHPersistentStorage.GetDevices();
                 DorsariaHubClient.hubclient = new DorsariaHubClient(listDevice_Info);
