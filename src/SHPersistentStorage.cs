@@ -81,9 +81,9 @@ namespace Dorsaria
             {
                 string path = Path.Combine(ExternalStorageDirectory, DBName);
 
-                SQLiteConnection nextDevicesCon = new SQLiteConnection(path, true);
-                applianceList = nextDevicesCon.Table<System_Appliance>().ToList();
-                nextDevicesCon.Close();
+                SQLiteConnection applianceCon = new SQLiteConnection(path, true);
+                applianceList = applianceCon.Table<System_Appliance>().ToList();
+                applianceCon.Close();
             }
             catch
             {
@@ -103,13 +103,13 @@ namespace Dorsaria
 
                 string path = Path.Combine(ExternalStorageDirectory, DBName);
 
-                SQLiteConnection authCon = new SQLiteConnection(path, true);
-                authCon.DropTable<System_Appliance>();
-                authCon.CreateTable<System_Appliance>();
+                SQLiteConnection applianceCon = new SQLiteConnection(path, true);
+                applianceCon.DropTable<System_Appliance>();
+                applianceCon.CreateTable<System_Appliance>();
 
-                authCon.InsertAll(applianceList, true);
+                applianceCon.InsertAll(applianceList, true);
 
-                authCon.Close();
+                applianceCon.Close();
             }
             catch
             {
@@ -125,7 +125,7 @@ namespace Dorsaria
             {
                 string path = Path.Combine(ExternalStorageDirectory, DBName);
 
-                SQLiteConnection authCon = new SQLiteConnection(path, true);
+                SQLiteConnection applianceCon = new SQLiteConnection(path, true);
                 List<System_Appliance> applianceList = GetAppliance();
 
                 foreach (System_Appliance item in applianceList)
@@ -133,12 +133,12 @@ namespace Dorsaria
                     item.Selected = false;
                 }
 
-                authCon.UpdateAll(applianceList);
+                applianceCon.UpdateAll(applianceList);
 
                 appliance.Selected = true;
-                authCon.Update(appliance);
+                applianceCon.Update(appliance);
 
-                authCon.Close();
+                applianceCon.Close();
                 return true;
             }
             catch
@@ -261,10 +261,10 @@ namespace Dorsaria
                     string path = Path.Combine(ExternalStorageDirectory, DBName);
 
                     SQLiteConnection settingsCon = new SQLiteConnection(path, true);
-                    Android_Settings activeOnScr = settingsCon.Table<Android_Settings>().Where(x => x.SettingsName == "Init_FirstInit").FirstOrDefault();
-                    activeOnScr.SettingsValue = "1";
+                    Android_Settings firstInitSetting = settingsCon.Table<Android_Settings>().Where(x => x.SettingsName == "Init_FirstInit").FirstOrDefault();
+                    firstInitSetting.SettingsValue = "1";
 
-                    settingsCon.Update(activeOnScr);
+                    settingsCon.Update(firstInitSetting);
 
                     settingsCon.Close();
                 }
@@ -283,12 +283,12 @@ namespace Dorsaria
             {
                 string path = Path.Combine(ExternalStorageDirectory, DBName);
 
-                SQLiteConnection nextDevicesCon = new SQLiteConnection(path, true);
-                List<Sensor_Types> sensorTypes = nextDevicesCon.Table<Sensor_Types>().
+                SQLiteConnection sensorTypesCon = new SQLiteConnection(path, true);
+                List<Sensor_Types> sensorTypes = sensorTypesCon.Table<Sensor_Types>().
                                                                 Where(x => x.DeviceTypeID == (int)Droid.SensorAndDevicesTypeInfo.AirconditionRemote).
                                                                 Where(x => x.RuleType.ToLower() == Name.ToLower()).
                                                                 ToList();
-                nextDevicesCon.Close();
+                sensorTypesCon.Close();
                 if (sensorTypes != null && sensorTypes.Count > 0)
                 {
                    jsonList = JsonConvert.DeserializeObject<RootNameValueObject>(sensorTypes[0].SensorControlData).items;
@@ -308,9 +308,9 @@ namespace Dorsaria
             {
                 string path = Path.Combine(ExternalStorageDirectory, DBName);
 
-                SQLiteConnection nextDevicesCon = new SQLiteConnection(path, true);
-                sysSettings = nextDevicesCon.Table<System_Settings>().FirstOrDefault();
-                nextDevicesCon.Close();
+                SQLiteConnection systemSettingsCon = new SQLiteConnection(path, true);
+                sysSettings = systemSettingsCon.Table<System_Settings>().FirstOrDefault();
+                systemSettingsCon.Close();
             }
             catch (Exception e)
             {
