@@ -23,16 +23,9 @@ namespace Dorsaria
         {
             get
             {
-                var result = new List<Device_Info>();
-
                 // Keeps only devices stored with the AirCondition1 type; an empty list leaves the
                 // device picker with nothing to choose.
-                var temp = (SHPersistentStorage.GetDevices() ?? new List<Device_Info>()).Where(x => x.Type == (int)DeviceType.AirCondition1).ToList();
-
-                foreach (var t in temp)
-                    result.Add(t);
-
-                return result;
+                return (SHPersistentStorage.GetDevices() ?? new List<Device_Info>()).Where(x => x.Type == (int)DeviceType.AirCondition1).ToList();
             }
         }
 

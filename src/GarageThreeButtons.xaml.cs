@@ -107,15 +107,8 @@ namespace Dorsaria
         {
             get
             {
-                var result = new List<Device_Info>();
-
                 // Restricted to devices stored with the GarageThreeButtons type.
-                var temp = (SHPersistentStorage.GetDevices() ?? new List<Device_Info>()).Where(x => x.Type == (int)DeviceType.GarageThreeButtons).ToList();
-
-                foreach (var t in temp)
-                    result.Add(t);
-
-                return result;
+                return (SHPersistentStorage.GetDevices() ?? new List<Device_Info>()).Where(x => x.Type == (int)DeviceType.GarageThreeButtons).ToList();
             }
         }
 

@@ -82,7 +82,7 @@ namespace Dorsaria
                     return;
                 }
 
-                DorsariaRemoteUserInfo remoteUserInfo = new DorsariaRemoteUserInfo();
+                DorsariaRemoteUserInfo remoteUserInfo;
                 using (UserDialogs.Instance.Loading("Оторизация ...", null))
                 {
                     await Task.Delay(2000);

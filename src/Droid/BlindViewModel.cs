@@ -12,13 +12,7 @@ namespace Dorsaria.Droid
         {
             get
             {
-                var item1 = (SHPersistentStorage.GetDevices() ?? new List<Device_Info>()).Where(x => x.Type == (int)SensorAndDevicesTypeInfo.Blind).ToList();
-                var items = new List<Device_Info>();
-                foreach (var item in item1)
-                {
-                    items.Add(item);
-                }
-                return items;
+                return (SHPersistentStorage.GetDevices() ?? new List<Device_Info>()).Where(x => x.Type == (int)SensorAndDevicesTypeInfo.Blind).ToList();
             }
         }
         public Device_Info SelectedDevice
